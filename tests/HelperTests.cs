@@ -56,6 +56,21 @@ public class HelperTests
     }
 
     [Fact]
+    public void EncryptData_IsAStreamCipherOverTheUtf16Text()
+    {
+        const string first = "plug-in secret", second = "another secret";
+        var firstPlain = System.Text.Encoding.Unicode.GetBytes(first);
+        var secondPlain = System.Text.Encoding.Unicode.GetBytes(second);
+
+        var firstCipher = Convert.FromBase64String(CryptographyHelper.EncryptData(first));
+        var secondCipher = Convert.FromBase64String(CryptographyHelper.EncryptData(second));
+
+        Assert.Equal(firstPlain.Length, firstCipher.Length);
+        Assert.NotEqual(firstPlain, firstCipher);
+        Assert.Equal(firstPlain.Zip(secondPlain, (a, b) => (byte)(a ^ b)), firstCipher.Zip(secondCipher, (a, b) => (byte)(a ^ b)));
+    }
+
+    [Fact]
     public void GetPathOfOpenGenericHelpPage_FallsBackFromRegionToCultureToLanguageToEnglish()
     {
         var web = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Web");
