@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Text;
+using System.Threading;
+using Calbelia;
 using LanbeTro.Helpers;
 using LanbeTro.Models;
 using Microsoft.Win32;
@@ -172,5 +174,21 @@ public class PluginHelperTests
         Assert.False(PluginHelper.ContainsDevice(plugins, "noDevices", 7));
         Assert.False(PluginHelper.IsPluginSupportedByDevice(plugins, "other", 7));
         Assert.False(PluginHelper.ContainsPlugin(null, "full"));
+    }
+
+    [Fact]
+    public void ResetPluginInstallerUtility_RunsTheNonAdminUtilityOnly()
+    {
+        var log = Path.Combine(SpecialFolder.GetFolderPath(SpecialFolder.SpecialFolderId.InstallLocation), "PlugInInstallerUtility.log");
+        File.Delete(log);
+
+        PluginHelper.ResetPluginInstallerUtility();
+
+        for (var waited = 0; !File.Exists(log) && waited < 10000; waited += 100)
+        {
+            Thread.Sleep(100);
+        }
+        Thread.Sleep(500);
+        Assert.Equal(new[] { "PlugInInstallerUtility2.exe /k" }, File.ReadAllLines(log));
     }
 }
