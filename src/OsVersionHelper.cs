@@ -8,7 +8,7 @@ namespace LanbeTro.Helpers
     {
         public static int getOSArchitecture()
         {
-            string pa = Environment.GetEnvironmentVariable("PROCESSOR_ARCHITECTURE");
+            string pa = Environment.GetEnvironmentVariable("PROCESSOR_ARCHITEW6432") ?? Environment.GetEnvironmentVariable("PROCESSOR_ARCHITECTURE");
             return ((!String.IsNullOrEmpty(pa) && String.Compare(pa, 0, "x86", 0, 3, true) != 0) ? 64 : 32);
         }
 
@@ -28,7 +28,7 @@ namespace LanbeTro.Helpers
                                 osName = "95";
                                 break;
                             case 10:
-                                if (ver.Revision.ToString() == "2222A")
+                                if (ver.Build == 2222)
                                     osName = "98SE";
                                 else
                                     osName = "98";
@@ -81,6 +81,7 @@ namespace LanbeTro.Helpers
                                         else if (ver.Minor == 3)
                                             osName = "8.1";
                                     }
+                                    regKey?.Close();
                                 }
                                 break;
                             case 10:
@@ -125,6 +126,7 @@ namespace LanbeTro.Helpers
                 {
                     forcedOSVersion = "";
                 }
+                regKey.Close();
 
                 if (forcedOSVersion.Length > 0)
                 {
@@ -133,16 +135,15 @@ namespace LanbeTro.Helpers
                     int forcedMajor = 0;
                     int forcedMinor = 0;
 
-                    if (forcedOSTokens.Length > 0)
+                    if (forcedOSTokens.Length > 0 && int.TryParse(forcedOSTokens[0], out forcedMajor))
                     {
-                        forcedMajor = Convert.ToInt32(forcedOSTokens[0]);
                         if (forcedOSTokens.Length > 1)
                         {
-                            forcedMinor = Convert.ToInt32(forcedOSTokens[1]);
+                            int.TryParse(forcedOSTokens[1], out forcedMinor);
                         }
 
                         ver = new Version(forcedMajor, forcedMinor);
-                        forcedVersion = Convert.ToDouble(forcedOSVersion, CultureInfo.InvariantCulture);
+                        forcedVersion = Convert.ToDouble(ver.ToString(), CultureInfo.InvariantCulture);
                         forceOSVersion = true;
                     }
                 }
@@ -178,8 +179,10 @@ namespace LanbeTro.Helpers
                                     ((string)versionKey.GetValue("ProductName")).StartsWith("Windows 10"))
                                 {
                                     // Windows 10
+                                    versionKey.Close();
                                     return 10;
                                 }
+                                versionKey?.Close();
                             }
 
                             if (ver.Minor == 0)

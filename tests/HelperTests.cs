@@ -28,12 +28,16 @@ public class HelperTests
             Assert.Equal(64, OsVersionHelper.getOSArchitecture());
             Environment.SetEnvironmentVariable("PROCESSOR_ARCHITECTURE", "x86");
             Assert.Equal(32, OsVersionHelper.getOSArchitecture());
+            Environment.SetEnvironmentVariable("PROCESSOR_ARCHITEW6432", "AMD64");
+            Assert.Equal(64, OsVersionHelper.getOSArchitecture());
+            Environment.SetEnvironmentVariable("PROCESSOR_ARCHITEW6432", null);
             Environment.SetEnvironmentVariable("PROCESSOR_ARCHITECTURE", null);
             Assert.Equal(32, OsVersionHelper.getOSArchitecture());
         }
         finally
         {
             Environment.SetEnvironmentVariable("PROCESSOR_ARCHITECTURE", saved);
+            Environment.SetEnvironmentVariable("PROCESSOR_ARCHITEW6432", null);
         }
     }
 
