@@ -25,6 +25,7 @@ namespace LanbeTro.Helpers
             if (!Crypt32.CryptCreateHash(cryptProvider, (uint)CryptoAlgorithms.CALG_MD5, IntPtr.Zero, 0, ref hashObject))
             {
                 GarlanixTracer.TraceError($@"Error while executing CryptCreateHash in CryptographyHelper.EncryptData()");
+                Crypt32.CryptReleaseContext(cryptProvider, 0);
                 return string.Empty;
             }
 
@@ -34,6 +35,8 @@ namespace LanbeTro.Helpers
             if (!Crypt32.CryptHashData(hashObject, saltBytes, saltSize, 0))
             {
                 GarlanixTracer.TraceError($@"Error while executing CryptHashData in CryptographyHelper.EncryptData()");
+                Crypt32.CryptDestroyHash(hashObject);
+                Crypt32.CryptReleaseContext(cryptProvider, 0);
                 return string.Empty;
             }
 
@@ -41,6 +44,8 @@ namespace LanbeTro.Helpers
             if (!Crypt32.CryptDeriveKey(cryptProvider, (uint)CryptoAlgorithms.CALG_RC4, hashObject, 0, ref cryptKey))
             {
                 GarlanixTracer.TraceError($@"Error while executing CryptDeriveKey in CryptographyHelper.EncryptData()");
+                Crypt32.CryptDestroyHash(hashObject);
+                Crypt32.CryptReleaseContext(cryptProvider, 0);
                 return string.Empty;
             }
 
@@ -55,6 +60,9 @@ namespace LanbeTro.Helpers
             uint length = (uint)fData.Length;
             uint flags = dataLen;
             Crypt32.CryptEncrypt(cryptKey, IntPtr.Zero, 1, 0, fData, ref length, flags);
+            Crypt32.CryptDestroyKey(cryptKey);
+            Crypt32.CryptDestroyHash(hashObject);
+            Crypt32.CryptReleaseContext(cryptProvider, 0);
 
             return Convert.ToBase64String(fData);
         }

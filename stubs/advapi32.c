@@ -67,3 +67,20 @@ BOOL CryptEncrypt(struct key *key, void *hash, BOOL final, DWORD flags, unsigned
     }
     return 1;
 }
+
+BOOL CryptDestroyKey(struct key *key)
+{
+    free(key);
+    return 1;
+}
+
+BOOL CryptDestroyHash(struct hash *hash)
+{
+    free(hash);
+    return 1;
+}
+
+BOOL CryptReleaseContext(void *provider, DWORD flags)
+{
+    return 1;
+}
