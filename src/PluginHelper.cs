@@ -214,6 +214,7 @@ namespace LanbeTro.Helpers
                             if (applicationRegistryKey != null)
                             {
                                 object val = applicationRegistryKey.GetValue(null);
+                                applicationRegistryKey.Close();
                                 filePath = val as string;
                                 if (string.IsNullOrWhiteSpace(filePath))
                                 {
@@ -245,9 +246,8 @@ namespace LanbeTro.Helpers
                 {
                     var folderName = Path.GetFileName(directory);
                     // SystemApps folder names start with the app name followed by an underscore,
-                    // so "Foo.exe" is matched by a folder name containing "Foo_". Only the first
-                    // ".exe" is replaced, and the returned path is not checked for existence.
-                    if (folderName != null && folderName.Contains(executableName.Replace(".exe", "_")))
+                    // so "Foo.exe" is matched by a folder name containing "Foo_" that holds the exe.
+                    if (folderName != null && folderName.Contains(executableName.Replace(".exe", "_")) && File.Exists(directory + @"\" + executableName))
                     {
                         return (directory + @"\" + executableName).Replace("\"", "");
                     }
@@ -280,7 +280,14 @@ namespace LanbeTro.Helpers
                         // subfolder match.
                         if (subdirectory.Contains(Path.GetFileNameWithoutExtension(executableName)))
                         {
-                            files = Directory.GetFiles(subdirectory, executableName, System.IO.SearchOption.AllDirectories);
+                            try
+                            {
+                                files = Directory.GetFiles(subdirectory, executableName, System.IO.SearchOption.AllDirectories);
+                            }
+                            catch (UnauthorizedAccessException)
+                            {
+                                continue;
+                            }
                             if (files.Any())
                             {
                                 return files.First();
@@ -393,6 +400,7 @@ namespace LanbeTro.Helpers
             catch (Exception e)
             {
                 GarlanixTracer.TraceException(e);
+                pluginInstallerProcess.Dispose();
             }
         }
 
@@ -414,6 +422,7 @@ namespace LanbeTro.Helpers
             {
                 GarlanixTracer.TraceException(e);
             }
+            pluginInstallerProcess.Dispose();
         }
 
         /// <summary>
@@ -430,6 +439,7 @@ namespace LanbeTro.Helpers
             {
                 ResetAdminPluginInstallerUtility();
             }
+            ((Process)sender).Dispose();
         }
 
         public static string GetLowResolutionImagePath(string pluginInstallPath, string guid, string imageName, bool fallbackImage = true)
