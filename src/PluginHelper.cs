@@ -145,7 +145,7 @@ namespace LanbeTro.Helpers
 
                     if (string.IsNullOrWhiteSpace(filePath))
                     {
-                        filePath = GetApplicationaPathInKnownFolders(executableName);
+                        filePath = GetApplicationPathInKnownFolders(executableName);
 
                         if (string.IsNullOrWhiteSpace(filePath))
                         {
@@ -222,7 +222,7 @@ namespace LanbeTro.Helpers
                                 }
                                 // App Paths default values may be quoted; the quotes are stripped
                                 // so the result can be passed to File.Exists.
-                                filePath = (filePath).Replace("\"", "");
+                                filePath = filePath.Replace("\"", "");
                                 break;
                             }
                         }
@@ -257,7 +257,7 @@ namespace LanbeTro.Helpers
             return string.Empty;
         }
 
-        private static string GetApplicationaPathInKnownFolders(string executableName)
+        private static string GetApplicationPathInKnownFolders(string executableName)
         {
             foreach (var knownFolder in KnownFolderList)
             {
@@ -269,7 +269,7 @@ namespace LanbeTro.Helpers
                     var files = Directory.GetFiles(knownFolder, executableName, System.IO.SearchOption.TopDirectoryOnly);
                     if (files.Any())
                     {
-                        GarlanixTracer.TraceInformation($"PluginApplicationScanner.GetApplicationaPathInKnownFolders({executableName}) - Found exe in path: {files.First()}");
+                        GarlanixTracer.TraceInformation($"PluginApplicationScanner.GetApplicationPathInKnownFolders({executableName}) - Found exe in path: {files.First()}");
                         return files.First();
                     }
 
@@ -296,7 +296,7 @@ namespace LanbeTro.Helpers
                     }
                 } 
             }
-            GarlanixTracer.TraceInformation($"PluginApplicationScanner.GetApplicationaPathInKnownFolders({executableName}) - Failed");
+            GarlanixTracer.TraceInformation($"PluginApplicationScanner.GetApplicationPathInKnownFolders({executableName}) - Failed");
             return string.Empty;
         }
 
@@ -354,17 +354,17 @@ namespace LanbeTro.Helpers
 
                 try
                 {
-                    BitmapImage bitma = new BitmapImage();
-                    bitma.BeginInit();
+                    BitmapImage bitmap = new BitmapImage();
+                    bitmap.BeginInit();
                     // OnLoad reads the whole image during EndInit, so the icon file is not kept
                     // open and load failures surface inside this try.
-                    bitma.CacheOption = BitmapCacheOption.OnLoad;
-                    bitma.UriSource = new Uri(applicationSearchResult.Icon);
-                    bitma.EndInit();
-                    pluginShortcut.IconSmallBitmap = bitma;
+                    bitmap.CacheOption = BitmapCacheOption.OnLoad;
+                    bitmap.UriSource = new Uri(applicationSearchResult.Icon);
+                    bitmap.EndInit();
+                    pluginShortcut.IconSmallBitmap = bitmap;
                     // The same bitmap is shared by both icon sizes; an icon that fails to load
                     // leaves them unset, and the shortcut is still returned.
-                    pluginShortcut.IconLargeBitmap = bitma;
+                    pluginShortcut.IconLargeBitmap = bitmap;
                     
                 }
                 catch (Exception ex)
