@@ -49,22 +49,21 @@ namespace LanbeTro.Helpers
                 return string.Empty;
             }
 
-            byte[] fData = new byte[textData.Length * sizeof(Char)];
+            byte[] textBytes = new byte[textData.Length * sizeof(Char)];
 
-            System.Buffer.BlockCopy(textData.ToCharArray(), 0, fData, 0, fData.Length);
+            System.Buffer.BlockCopy(textData.ToCharArray(), 0, textBytes, 0, textBytes.Length);
 
-            uint dataLen = (uint)fData.Length;
+            uint dataLen = (uint)textBytes.Length;
 
             Crypt32.CryptEncrypt(cryptKey, IntPtr.Zero, 1, 0, null, ref dataLen, 0);
 
-            uint length = (uint)fData.Length;
-            uint flags = dataLen;
-            Crypt32.CryptEncrypt(cryptKey, IntPtr.Zero, 1, 0, fData, ref length, flags);
+            uint length = (uint)textBytes.Length;
+            Crypt32.CryptEncrypt(cryptKey, IntPtr.Zero, 1, 0, textBytes, ref length, dataLen);
             Crypt32.CryptDestroyKey(cryptKey);
             Crypt32.CryptDestroyHash(hashObject);
             Crypt32.CryptReleaseContext(cryptProvider, 0);
 
-            return Convert.ToBase64String(fData);
+            return Convert.ToBase64String(textBytes);
         }
     }
 }
