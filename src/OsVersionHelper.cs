@@ -8,8 +8,8 @@ namespace LanbeTro.Helpers
     {
         public static int getOSArchitecture()
         {
-            string pa = Environment.GetEnvironmentVariable("PROCESSOR_ARCHITEW6432") ?? Environment.GetEnvironmentVariable("PROCESSOR_ARCHITECTURE");
-            return ((!String.IsNullOrEmpty(pa) && String.Compare(pa, 0, "x86", 0, 3, true) != 0) ? 64 : 32);
+            string processorArchitecture = Environment.GetEnvironmentVariable("PROCESSOR_ARCHITEW6432") ?? Environment.GetEnvironmentVariable("PROCESSOR_ARCHITECTURE");
+            return ((!String.IsNullOrEmpty(processorArchitecture) && String.Compare(processorArchitecture, 0, "x86", 0, 3, true) != 0) ? 64 : 32);
         }
 
         public static string getFriendlyOsVersion()
@@ -117,20 +117,20 @@ namespace LanbeTro.Helpers
             RegistryKey regKey = Microsoft.Win32.Registry.CurrentUser.OpenSubKey("Software\\Calbelia\\GarlanixOptions");
             if (regKey != null)
             {
-                string forcedOSVersion;
+                string forcedVersionText;
                 try
                 {
-                    forcedOSVersion = (regKey.GetValue("ForceOSVersion")).ToString().Trim();
+                    forcedVersionText = regKey.GetValue("ForceOSVersion").ToString().Trim();
                 }
                 catch (Exception)
                 {
-                    forcedOSVersion = "";
+                    forcedVersionText = "";
                 }
                 regKey.Close();
 
-                if (forcedOSVersion.Length > 0)
+                if (forcedVersionText.Length > 0)
                 {
-                    string[] forcedOSTokens = forcedOSVersion.Split('.');
+                    string[] forcedOSTokens = forcedVersionText.Split('.');
 
                     int forcedMajor = 0;
                     int forcedMinor = 0;
