@@ -52,7 +52,7 @@ namespace LanbeTro.Helpers
 
             checkPaths.Add($@"{path}\Web\{cultureObject.FullNameCode}\{filename}.html");
             checkPaths.Add($@"{path}\Web\{cultureObject.LanguageCode}\{filename}.html");
-            checkPaths.Add($@"{path}\Web\{"en"}\{filename}.html");
+            checkPaths.Add($@"{path}\Web\en\{filename}.html");
 
             foreach (var checkPath in checkPaths)
             {
