@@ -173,16 +173,15 @@ namespace LanbeTro.Helpers
                                 // Windows 10 should be a separate entity thus this is the just the first
                                 // check to see if it is a Windows 10.
                                 const string regLocation = @"SOFTWARE\Microsoft\Windows NT\CurrentVersion";
-                                RegistryKey versionKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(regLocation);
-
-                                if ((versionKey != null) &&
-                                    ((string)versionKey.GetValue("ProductName")).StartsWith("Windows 10"))
+                                using (RegistryKey versionKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(regLocation))
                                 {
-                                    // Windows 10
-                                    versionKey.Close();
-                                    return 10;
+                                    if ((versionKey != null) &&
+                                        ((string)versionKey.GetValue("ProductName")).StartsWith("Windows 10"))
+                                    {
+                                        // Windows 10
+                                        return 10;
+                                    }
                                 }
-                                versionKey?.Close();
                             }
 
                             if (ver.Minor == 0)
